@@ -330,7 +330,7 @@ public partial class BoardController : MonoBehaviour {
                 // waits 0.35 s.
                 float delay = 0.05f + 0.15f * index;
                 // 0.1 s per tile fallen; a drop of 3 tiles (7.68 units) takes 0.3 s.
-                float duration = ((animal.view.transform.position.y - newPosition.y) / TileHeight) * 0.1f;
+                float duration = ((animal.view.transform.localPosition.y - newPosition.y) / TileHeight) * 0.1f;
                 longestDuration = Mathf.Max(longestDuration, duration + delay);
                 animal.view.transform.DOLocalMove(newPosition, duration)
                     .SetDelay(delay).SetEase(Ease.InOutQuad).OnStart(() =>
