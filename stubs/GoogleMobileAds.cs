@@ -28,15 +28,14 @@ namespace GoogleMobileAds.Api
     // The stand-in's own base of the two kinds of ad.
     public abstract class StandInAd
     {
-        private string adUnitId;
+        protected string adUnitId;
         private bool loaded, destroyed;
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
 
-        protected void Load(string adUnitId)
+        protected void Load()
         {
-            this.adUnitId = adUnitId;
             MobileAds.answers.Add(() =>
             {
                 if (destroyed) return;
@@ -67,11 +66,9 @@ namespace GoogleMobileAds.Api
 
     public class InterstitialAd : StandInAd
     {
-        private readonly string adUnitId;
-
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { Load(adUnitId); }
+        public void LoadAd(AdRequest request) { Load(); }
     }
 
     public class RewardBasedVideoAd : StandInAd
@@ -79,7 +76,11 @@ namespace GoogleMobileAds.Api
         public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
         public event EventHandler<Reward> OnAdRewarded;
 
-        public void LoadAd(AdRequest request, string adUnitId) { Load(adUnitId); }
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            this.adUnitId = adUnitId;
+            Load();
+        }
 
         protected override void Shown()
         {
