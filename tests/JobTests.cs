@@ -41,23 +41,7 @@ public class JobTests
     static Swap FindSwap(bool possible)
     {
         Level level = Player.boardController.level;
-        for (int column = 0; column < 9; column++)
-        {
-            for (int row = 0; row < 9; row++)
-            {
-                foreach (Swap swap in new[] { Neighbours(level, column, row, column + 1, row), Neighbours(level, column, row, column, row + 1) })
-                {
-                    if (swap != null && level.IsPossibleSwap(swap) == possible) return swap;
-                }
-            }
-        }
-        return null;
-    }
-
-    static Swap Neighbours(Level level, int column, int row, int otherColumn, int otherRow)
-    {
-        if (otherColumn > 8 || otherRow > 8 || level.AnimalForCell(column, row) == null || level.AnimalForCell(otherColumn, otherRow) == null) return null;
-        return new Swap { firstAnimal = level.AnimalForCell(column, row), secondAnimal = level.AnimalForCell(otherColumn, otherRow) };
+        return LevelTests.NeighbourSwaps(level).FirstOrDefault(swap => level.IsPossibleSwap(swap) == possible);
     }
 
     static void Swipe(Swap swap)

@@ -17,7 +17,7 @@ public class LevelTests
     }
 
     // Each pair of neighbouring animals once, the left or lower one first.
-    static List<Swap> NeighbourSwaps(Level level)
+    internal static List<Swap> NeighbourSwaps(Level level)
     {
         List<Swap> swaps = new List<Swap>();
         for (int column = 0; column < 9; column++)
