@@ -36,6 +36,15 @@ void Start () {
 		
 	}
 
+    void OnDestroy()
+    {
+        // The splash ad goes with the menu scene, so a load that ends later does not show it.
+        if (m_splashAds != null)
+        {
+            m_splashAds.Destroy();
+        }
+    }
+
     void OnRewardSettingChanged(bool check)
     {
         AdsConfig.m_showRewardVideo = check;

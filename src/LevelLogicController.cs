@@ -89,6 +89,8 @@ public class LevelLogicController : LogicController {
                 Shuffle();
                 // A free shuffle costs a move, the same as a rewarded one.
                 DecrementMoves();
+                // Asks for a video again, so the next shuffle can show one once it loads.
+                RequestRewardVideo();
             }
             else
             {
@@ -130,6 +132,11 @@ public class LevelLogicController : LogicController {
             rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
             rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
             rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+        }
+        // Уничтожаем межстраничную рекламу сцены, чтобы она и её обработчики не пережили контроллер
+        if (m_splashAds != null)
+        {
+            m_splashAds.Destroy();
         }
     }
 
@@ -292,7 +299,7 @@ public class LevelLogicController : LogicController {
     {
         boardController.userInteractionEnabled = true;
         levelUIController.SetTryAgainPanelActive(false);
-        levelUIController.SetShuffleButtonActive(true);
+        levelUIController.SetShuffleButtonActive(AdsConfig.m_showRewardVideo);
         StartGame();
     }
 
@@ -300,7 +307,7 @@ public class LevelLogicController : LogicController {
     {
         boardController.userInteractionEnabled = true;
         levelUIController.SetLevelCompletePanelActive(false);
-        levelUIController.SetShuffleButtonActive(true);
+        levelUIController.SetShuffleButtonActive(AdsConfig.m_showRewardVideo);
         Level.currentLevelNumber++;
         // After the last level the number resets to 0 and the menu loads.
         if (Level.currentLevelNumber > levelsCount)
@@ -365,8 +372,10 @@ public class LevelLogicController : LogicController {
     {
         print("HandleRewardBasedVideoFailedToLoad event received with message: "
                             + args.Message);
-        // m_isLoading stays true, so RequestRewardVideo returns early; only a closed video clears
-        // it.
+        // The load has ended, so a later request can load again; a video asked for while it was
+        // pending is not shown later.
+        m_isLoading = false;
+        m_showVideoNow = false;
         m_loadingFalse = true;
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
@@ -101,6 +102,9 @@ public class JobTests
         Assert.Contains("shuffle: hidden", Screen("video off", "level 1"));
         AssertRefused("shuffle");
         Assert.Contains("shuffle: shown", Screen("menu", "video on", "level 1"));
+        Screen("menu", "video off", "level 1");
+        Win();
+        Assert.Contains("shuffle: hidden", Screen("next"));
     }
 
     [Fact]
@@ -142,6 +146,20 @@ public class JobTests
         Assert.Equal("29", Label("moves"));
         Assert.True(int.Parse(Label("score")) >= 60);
         AssertBoardFull();
+
+        // A fall of three tiles takes 0.1 s a tile after its 0.05 s delay, and its completion waits for it.
+        Animal animal = LevelTests.NeighbourSwaps(Player.boardController.level)[0].firstAnimal;
+        UnityEngine.Transform view = animal.view.transform;
+        float cellY = view.localPosition.y;
+        view.localPosition = view.localPosition + new UnityEngine.Vector3(0, 3 * Player.boardController.TileHeight, 0);
+        bool fallen = false;
+        Player.boardController.AnimateFallingAnimals(new List<List<Animal>> { new List<Animal> { animal } }, () => fallen = true);
+        for (int frame = 0; frame < 10; frame++) UnityEngine.Application.RunFrame();
+        Assert.False(fallen);
+        Assert.True(view.localPosition.y > cellY);
+        while (UnityEngine.Application.RunFrame()) { }
+        Assert.True(fallen);
+        Assert.Equal(cellY, view.localPosition.y, 3);
     }
 
     [Fact]
@@ -197,6 +215,10 @@ public class JobTests
         }
         Assert.Single(output.ToString().Split('\n'), line => line == "Showing ad " + AdsConfig.m_admobVideoFlushCell);
         Assert.Contains("HandleRewardBasedVideoFailedToLoad event received with message: No fill", output.ToString());
+        // A free shuffle asks for a video again, so once ads are back the next shuffle shows one.
+        Screen("ads on", "shuffle", "shuffle");
+        Assert.Equal("27", Label("moves"));
+        Assert.Equal(2, output.ToString().Split('\n').Count(line => line == "Showing ad " + AdsConfig.m_admobVideoFlushCell));
     }
 
     [Fact]
