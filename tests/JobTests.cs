@@ -215,7 +215,8 @@ public class JobTests
         }
         Assert.Single(output.ToString().Split('\n'), line => line == "Showing ad " + AdsConfig.m_admobVideoFlushCell);
         Assert.Contains("HandleRewardBasedVideoFailedToLoad event received with message: No fill", output.ToString());
-        // A free shuffle asks for a video again, so once ads are back the next shuffle shows one.
+        // A free shuffle asks for a video again: once ads are back, the first shuffle is still free and loads one,
+        // and the next shows it.
         Screen("ads on", "shuffle", "shuffle");
         Assert.Equal("27", Label("moves"));
         Assert.Equal(2, output.ToString().Split('\n').Count(line => line == "Showing ad " + AdsConfig.m_admobVideoFlushCell));
