@@ -33,12 +33,12 @@ public class LevelLogicController : LogicController {
     /// </summary>
     private bool m_isLoading = false;
 
-    private InterstitialAd m_splashAds;
+    private InterstitialAd m_passLevelAds;
     /// <summary>
     /// True after a failed load; the shuffle button then shuffles for free instead of waiting on a
     /// video.
     /// </summary>
-    private bool m_loadingFalse = false;
+    private bool m_loadingFailed = false;
 
     void Start()
     {
@@ -84,7 +84,7 @@ public class LevelLogicController : LogicController {
         // Обработка нажатия на кнопку мешалки
         levelUIController.ShuffleButtonAction = () =>
         {
-            if (m_loadingFalse)
+            if (m_loadingFailed)
             {
                 Shuffle();
                 // A free shuffle costs a move, the same as a rewarded one.
@@ -134,9 +134,9 @@ public class LevelLogicController : LogicController {
             rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
         }
         // Уничтожаем межстраничную рекламу сцены, чтобы она и её обработчики не пережили контроллер
-        if (m_splashAds != null)
+        if (m_passLevelAds != null)
         {
-            m_splashAds.Destroy();
+            m_passLevelAds.Destroy();
         }
     }
 
@@ -352,7 +352,7 @@ public class LevelLogicController : LogicController {
         m_isLoading = true;
         // A fresh attempt clears the failure state, so shuffling needs a video again until it
         // fails.
-        m_loadingFalse = false;
+        m_loadingFailed = false;
     }
 
     public void HandleRewardBasedVideoLoaded(object sender, EventArgs args)
@@ -365,7 +365,7 @@ public class LevelLogicController : LogicController {
         }
         m_isLoading = false;
         // With m_isLoading cleared, a later request can load again after close.
-        m_loadingFalse = false;
+        m_loadingFailed = false;
     }
 
     public void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs args)
@@ -376,7 +376,7 @@ public class LevelLogicController : LogicController {
         // pending is not shown later.
         m_isLoading = false;
         m_showVideoNow = false;
-        m_loadingFalse = true;
+        m_loadingFailed = true;
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
@@ -429,26 +429,26 @@ public class LevelLogicController : LogicController {
     private void RequestInterstitial()
     {
         // Initialize an InterstitialAd.
-        if (m_splashAds != null)
+        if (m_passLevelAds != null)
         {
-            m_splashAds.Destroy();
+            m_passLevelAds.Destroy();
         }
-        m_splashAds = new InterstitialAd(AdsConfig.m_admobInterstitialPassLevel);
-        m_splashAds.OnAdLoaded += HandleInterstitialLoaded;
-        m_splashAds.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
-        m_splashAds.OnAdClosed += HandleInterstitialClosed;
+        m_passLevelAds = new InterstitialAd(AdsConfig.m_admobInterstitialPassLevel);
+        m_passLevelAds.OnAdLoaded += HandleInterstitialLoaded;
+        m_passLevelAds.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
+        m_passLevelAds.OnAdClosed += HandleInterstitialClosed;
 
         // Create an empty ad request.
         AdRequest request = new AdRequest.Builder().Build();
 
         // Load the interstitial with the request.
-        m_splashAds.LoadAd(request);
+        m_passLevelAds.LoadAd(request);
     }
 
     void ShowInterstitial()
     {
-        if (m_splashAds.IsLoaded())
-            m_splashAds.Show();
+        if (m_passLevelAds.IsLoaded())
+            m_passLevelAds.Show();
         else
             RequestInterstitial();
     }
