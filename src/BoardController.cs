@@ -54,11 +54,11 @@ public partial class BoardController : MonoBehaviour {
         boardTransform.gameObject.SetActive(false);
 
         // Вычисляем центр - координаты левого нижнего угла поля
-        Vector2 totalSize = new Vector2(-TileWidth * 9 / 2f, -TileHeight * 9 / 2f);
+        Vector2 bottomLeft = new Vector2(-TileWidth * 9 / 2f, -TileHeight * 9 / 2f);
 
         // Смещаем игровой трансформ, содержащий все элементы поля
-        tilesTransform.position = totalSize;
-        animalsTransform.position = totalSize;
+        tilesTransform.position = bottomLeft;
+        animalsTransform.position = bottomLeft;
 
         // Обнуляем начальные координаты свайпа
         swipeFromColumn = INVALID_COLUMN_OR_ROW;
@@ -135,7 +135,7 @@ public partial class BoardController : MonoBehaviour {
                 // Если горизонтальное или вертикальное смещение не 0 - меняем местами
                 if (horizontalDelta != 0 || verticalDelta != 0)
                 {
-                    TrySwapHorizontal(horizontalDelta, verticalDelta);
+                    TrySwap(horizontalDelta, verticalDelta);
                     DeselectAnimal();
                     swipeFromColumn = INVALID_COLUMN_OR_ROW;
                 }
@@ -173,7 +173,7 @@ public partial class BoardController : MonoBehaviour {
     }
 
     // Пытается обменять местами животных
-    void TrySwapHorizontal(int horizontalDelta, int verticalDelta)
+    void TrySwap(int horizontalDelta, int verticalDelta)
     {
         int toColumn = swipeFromColumn + horizontalDelta;
         int toRow = swipeFromRow + verticalDelta;

@@ -185,8 +185,8 @@ public class LevelLogicController : LogicController {
     void Shuffle()
     {
         boardController.RemoveAllAnimalViews();
-        HashSet<Animal> newStack = level.Shuffle();
-        boardController.AddViewsForAnimals(newStack);
+        HashSet<Animal> newAnimals = level.Shuffle();
+        boardController.AddViewsForAnimals(newAnimals);
     }
     
     // Обработчик объединений, основа игры, которая проверяет имеются ли объединения
