@@ -8,7 +8,7 @@ namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
-        // The stand-in's one switch, set only by the start's "ads off" or by a test.
+        // The stand-in's one switch, set only by the example's "ads off" or by a test.
         public static bool noFill;
         internal static readonly List<Action> answers = new List<Action>();
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (namespace UnityEngine.UI): the members of Text, Button and Toggle that the game
-// and the start use; nothing is drawn.
+// and the example use; nothing is drawn.
 using System;
 
 namespace UnityEngine.UI

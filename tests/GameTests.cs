@@ -5,12 +5,12 @@ using System.Linq;
 using GoogleMobileAds.Api;
 using Xunit;
 
-// Each job, played through the start's scenes and typed commands.
-public class JobTests
+// Each feature of the game, played through the example's scenes and typed commands.
+public class GameTests
 {
     readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    public GameTests()
     {
         Console.SetOut(output);
         UnityEngine.Random.InitState(7);
@@ -27,7 +27,7 @@ public class JobTests
         return Player.ScreenText();
     }
 
-    // A control that is not on the screen: the start says so and nothing changes.
+    // A control that is not on the screen: the example says so and nothing changes.
     void AssertRefused(string command)
     {
         string before = Player.ScreenText();
