@@ -157,7 +157,7 @@ public class GameTests
         for (int frame = 0; frame < 10; frame++) UnityEngine.Application.RunFrame();
         Assert.False(fallen);
         Assert.True(view.localPosition.y > cellY);
-        while (UnityEngine.Application.RunFrame()) { }
+        Player.Settle();
         Assert.True(fallen);
         Assert.Equal(cellY, view.localPosition.y, 3);
     }
